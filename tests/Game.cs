@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Drives the game as the start program does: its scenes, its typed commands, a save of its own.</summary>
+static class Game
+{
+	public static readonly StringWriter Out = new StringWriter();
+
+	/// <summary>A first run: an empty save, the selector loaded.</summary>
+	public static void New()
+	{
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+		Restart();
+	}
+
+	/// <summary>The program started again: nothing kept in memory, the save file read anew.</summary>
+	public static void Restart()
+	{
+		PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+		Player.OnError = e => ExceptionDispatchInfo.Throw(e);
+		GV.vSave = new Save_c();
+		GV.vWeapon = new Save_Weapon_c();
+		GV.NeedUpgrade = false;
+		Time.timeScale = 1;
+		Program.Start();
+	}
+
+	public static void Do(params string[] lines)
+	{
+		foreach (var line in lines) Commands.Run(line, Out);
+	}
+
+	public static string Show()
+	{
+		var s = new StringWriter();
+		Commands.Show(s);
+		return s.ToString();
+	}
+
+	public static GameObject Find(string name, int n = 1) => Player.Objects.Where(o => o.name == name).Skip(n - 1).FirstOrDefault();
+	public static T Get<T>(string name, int n = 1) where T : class => Find(name, n)?.GetComponent<T>();
+	public static string Text(string name) => Get<UILabel>(name).text;
+	public static bool Active(string name) => Find(name) != null;
+
+	/// <summary>Eyes to spend, then the shop's Nth button bought.</summary>
+	public static void Buy(params int[] buttons)
+	{
+		GV.vWeapon.CntEyes = 10000;
+		Do("click onUpgradeClick");
+		foreach (int b in buttons) Do($"click Btn {b}", "click uiPreviewUpgBtn");
+		Do("click onUpgradeClose");
+	}
+
+	/// <summary>Clicks an open level and waits for its first frames.</summary>
+	public static void Play(int level = 1)
+	{
+		Do($"click lvl{level}", "wait 0.1");
+		Assert.Equal(tStatus.run, GV.GameStatus);
+	}
+
+	/// <summary>Taps where a point of the world is on the screen.</summary>
+	public static void TapAt(Vector3 world)
+	{
+		var s = GV.MainCamera.WorldToScreenPoint(world);
+		Do($"tap {s.x} {s.y}");
+	}
+
+	/// <summary>Frames until the condition holds, at most the given seconds of game time.</summary>
+	public static bool Until(Func<bool> done, float seconds = 60, Action each = null)
+	{
+		for (float t = 0; t < seconds; t += Time.fixedDeltaTime)
+		{
+			if (done()) return true;
+			if (each != null) each(); else Player.Frame();
+		}
+		return done();
+	}
+
+	public static BossController Boss => Player.Objects.Select(o => o.GetComponent<BossController>()).FirstOrDefault(b => b != null && !b.bMidBosss);
+
+	/// <summary>Plays to the main boss, then aims at it until the level ends.</summary>
+	public static void Win()
+	{
+		Assert.True(Until(() => Boss != null));
+		Assert.True(Until(() => GV.GameStatus == tStatus.win, 120, () => TapAt(Boss.transform.position)));
+	}
+}
