@@ -158,6 +158,7 @@ public static class Scenes
 		c.radius = radius;
 		c.isTrigger = true;
 		e.FirePart = Particle("FirePart", e.transform, false);
+		e.FirePart.emissionRate = 0;
 		return e;
 	}
 

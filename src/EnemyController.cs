@@ -278,6 +278,9 @@ public class EnemyController : MonoBehaviour
 		CurrSpriteRen.color = new Color(125f/255f, 186f/255f, 223f/255f);
 
 		yield return new WaitForSeconds(FrozeCooldown);
+
+		Frozen = false;
+		CurrSpriteRen.color = Color.white;
 	}
 
 	public void ChangeHP(float adjust)

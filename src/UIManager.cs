@@ -211,7 +211,7 @@ public class UIManager : MonoBehaviour {
 				if(CurWeaponBtn.cReloader.activeSelf)
 					CurWeaponBtn.cReloader.SetActive(false);
 				
-				CurWeaponBtn.TypeWeapon = GV.LevelWeapons[JJ].TypeWeapon;
+				CurWeaponBtn.TypeWeapon = (tWeapons)JJ;
 								
 				if(JJ == 0)
 				{

@@ -31,24 +31,26 @@ static class Game
 		Program.Start();
 	}
 
+	/// <summary>A save with the levels up to max open, then a restart.</summary>
+	public static void Open(int max)
+	{
+		GV.vSave.MaxOpenLevel = max;
+		GV.Save();
+		Restart();
+	}
+
 	public static void Do(params string[] lines)
 	{
 		foreach (var line in lines) Commands.Run(line, Out);
-	}
-
-	public static string Show()
-	{
-		var s = new StringWriter();
-		Commands.Show(s);
-		return s.ToString();
 	}
 
 	public static GameObject Find(string name, int n = 1) => Player.Objects.Where(o => o.name == name).Skip(n - 1).FirstOrDefault();
 	public static T Get<T>(string name, int n = 1) where T : class => Find(name, n)?.GetComponent<T>();
 	public static string Text(string name) => Get<UILabel>(name).text;
 	public static bool Active(string name) => Find(name) != null;
+	public static int Count(string name) => Player.Objects.Count(o => o.name == name);
 
-	/// <summary>Eyes to spend, then the shop's Nth button bought.</summary>
+	/// <summary>Eyes to spend, then the shop's Nth buttons bought in turn.</summary>
 	public static void Buy(params int[] buttons)
 	{
 		GV.vWeapon.CntEyes = 10000;
@@ -64,6 +66,14 @@ static class Game
 		Assert.Equal(tStatus.run, GV.GameStatus);
 	}
 
+	public static TurretControl Turret => GV.GM.TurretC;
+	public static SpawnController Spawner => GV.GM.Spawner;
+	public static EnemyController[] Enemies => Player.Objects.Select(o => o.GetComponent<EnemyController>()).Where(e => e != null && !e.bKilled).ToArray();
+	public static BossController Boss => Player.Objects.Select(o => o.GetComponent<BossController>()).FirstOrDefault(b => b != null && !b.bMidBosss && !b.bKilled);
+
+	public static EnemyController Spawn(int prototype) =>
+		Spawner.SpawnEnemy(Spawner.SpawnPoinsBG[0].transform.position, Quaternion.identity, Spawner.PreEnemys[prototype], false).GetComponent<EnemyController>();
+
 	/// <summary>Taps where a point of the world is on the screen.</summary>
 	public static void TapAt(Vector3 world)
 	{
@@ -71,23 +81,27 @@ static class Game
 		Do($"tap {s.x} {s.y}");
 	}
 
-	/// <summary>Frames until the condition holds, at most the given seconds of game time.</summary>
-	public static bool Until(Func<bool> done, float seconds = 60, Action each = null)
+	/// <summary>Frames until the condition holds, at most the given seconds of game time; each frame taps where aim says.</summary>
+	public static bool Until(Func<bool> done, float seconds = 60, Func<Vector3> aim = null)
 	{
-		for (float t = 0; t < seconds; t += Time.fixedDeltaTime)
+		for (float t = 0; t < seconds && !done(); t += Time.fixedDeltaTime)
 		{
-			if (done()) return true;
-			if (each != null) each(); else Player.Frame();
+			if (aim == null) Player.Frame(); else TapAt(aim());
 		}
 		return done();
 	}
 
-	public static BossController Boss => Player.Objects.Select(o => o.GetComponent<BossController>()).FirstOrDefault(b => b != null && !b.bMidBosss);
+	/// <summary>The nearest enemy coming close, else the boss, else the nearest enemy.</summary>
+	public static Vector3 Threat()
+	{
+		var near = Enemies.OrderBy(e => e.transform.position.magnitude).FirstOrDefault();
+		if (near != null && (near.transform.position.magnitude < 5 || Boss == null)) return near.transform.position;
+		return Boss != null ? Boss.transform.position : Vector3.up * 3;
+	}
 
-	/// <summary>Plays to the main boss, then aims at it until the level ends.</summary>
+	/// <summary>Plays the level out, defending the turret, until the main boss dies.</summary>
 	public static void Win()
 	{
-		Assert.True(Until(() => Boss != null));
-		Assert.True(Until(() => GV.GameStatus == tStatus.win, 120, () => TapAt(Boss.transform.position)));
+		Assert.True(Until(() => GV.GameStatus == tStatus.win, 300, Threat), $"status {GV.GameStatus}, HP {Turret.currHP}");
 	}
 }
