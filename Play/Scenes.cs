@@ -267,7 +267,7 @@ public static class Scenes
 		sc.PreBosses = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			var b = Boss(i + 1, sc.PreEnemys[0]);
+			var b = Boss(i + 1, enemyBullet);
 			b.Teleporter = i == 1;
 			sc.PreBosses[i] = b.gameObject;
 		}

@@ -59,6 +59,9 @@ static class Game
 		Do("click onUpgradeClose");
 	}
 
+	/// <summary>The shooter bought up to its top level: a bullet kills a boss.</summary>
+	public static void Strong() => Buy(1, 1, 1, 1, 1);
+
 	/// <summary>Clicks an open level and waits for its first frames.</summary>
 	public static void Play(int level = 1)
 	{
@@ -91,12 +94,20 @@ static class Game
 		return done();
 	}
 
-	/// <summary>The nearest enemy coming close, else the boss, else the nearest enemy.</summary>
+	static Vector3 lastBoss;
+
+	/// <summary>The nearest enemy coming close, else where the boss will be when a bullet gets there, else the nearest enemy; as a tap near the turret, clear of the UI.</summary>
 	public static Vector3 Threat()
 	{
 		var near = Enemies.OrderBy(e => e.transform.position.magnitude).FirstOrDefault();
-		if (near != null && (near.transform.position.magnitude < 5 || Boss == null)) return near.transform.position;
-		return Boss != null ? Boss.transform.position : Vector3.up * 3;
+		Vector3 aim = near != null ? near.transform.position : Vector3.up;
+		if (Boss != null && (near == null || near.transform.position.magnitude > 3))
+		{
+			Vector3 at = Boss.transform.position;
+			aim = at + (at - lastBoss) / Time.fixedDeltaTime * (at.magnitude / 20 + 0.1f);
+			lastBoss = at;
+		}
+		return aim.normalized * 3;
 	}
 
 	/// <summary>Plays the level out, defending the turret, until the main boss dies.</summary>

@@ -1,5 +1,6 @@
 using System.Linq;
 using Soomla.Store;
+using System;
 using UnityEngine;
 using Xunit;
 using static Game;
@@ -174,5 +175,165 @@ public class WeaponTests
 		Assert.InRange(Turret.currMP, 0, 1);
 		Do("wait 1.5");
 		Assert.Equal(hp - 200, enemy.currHP);
+	}
+}
+
+public class FinishTests
+{
+	[Fact]
+	public void WhatReachesTheTurretDealsItsRemainingHpUntilDefeat()
+	{
+		New();
+		Play();
+		Assert.True(Until(() => Turret.currHP < 500, 60));
+		Assert.Equal(0, (500 - Turret.currHP) % 25);
+		Assert.True(Until(() => GV.GameStatus == tStatus.loose, 300, () => new Vector3(0, -8, 0)));
+		Assert.Equal("DEFEAT", Text("uiLabelComplitedText"));
+		Assert.False(Active("uiNextLevel"));
+		Assert.False(Active("HPBar"));
+		Do("click onRestart", "wait 0.1");
+		Assert.Equal(tStatus.run, GV.GameStatus);
+		Assert.Equal(500, Turret.currHP);
+		Assert.Equal("EASY Level 1", Text("uiLVLshower"));
+	}
+
+	[Fact]
+	public void MidBossAtHalfTimeThenTheBossWhoseDeathWinsTheLevel()
+	{
+		New();
+		Open(4);
+		Strong();
+		Play(4);
+		Do("wait 15.5");
+		Assert.InRange(Get<UIScrollBar>("uiGameProgress").value, 0.5f, 0.55f);
+		Assert.Equal(tStatus.midboss, GV.GameStatus);
+		Assert.True(Until(() => Active("PreBosses(Clone)"), 3));
+		Assert.Equal("Boss_face_01", Get<UISprite>("uiBossFace").spriteName);
+		Assert.True(Until(() => Boss != null, 60, Threat));
+		var boss = Boss;
+		Assert.Equal("Boss_face_03", Get<UISprite>("uiBossFace").spriteName);
+		Assert.Equal("Audio/boss", GV.MainCamera.GetComponent<AudioSource>().clip.name);
+		Assert.Same(boss.HPBar, boss.HPBarSprite.transform.parent.parent.gameObject);
+		Vector3 from = boss.transform.position;
+		int listed = Spawner.EnemiesList.Count;
+		Until(() => false, 1.5f, () => -boss.transform.position.normalized * 3);
+		Assert.NotEqual(from, boss.transform.position);
+		Assert.True(Spawner.EnemiesList.Count > listed);
+		Win();
+		Assert.Equal("VICTORY", Text("uiLabelComplitedText"));
+	}
+}
+
+public class AfterTests
+{
+	[Fact]
+	public void TheLastLevelsWinShowsTheEarthSavedWithStarsAndEyesThatAreSaved()
+	{
+		New();
+		Open(9);
+		Strong();
+		Play(9);
+		int eyes = GV.vWeapon.CntEyes;
+		Win();
+		Assert.Equal("THE EARTH SAVED!", Text("uiLabelComplitedText"));
+		Assert.False(Active("uiNextLevel"));
+		Assert.True(Get<UIToggle>("uiStar1").value);
+		Assert.EndsWith("/" + Spawner.EnemiesList.Count, Text("uiCountEnemies"));
+		Assert.Equal($"{Turret.currHP}/{Turret.maxHP}", Text("uiCountLives"));
+		Assert.Equal((int)(450 * Turret.currHP / Turret.maxHP), int.Parse(Text("uiCountEyesLives")));
+		int total = int.Parse(Text("uiCountEyesEnemies")) + int.Parse(Text("uiCountEyesLives"));
+		Assert.Equal(total.ToString(), Text("uiCountEyesTotal"));
+		Assert.Equal(eyes + total, GV.vWeapon.CntEyes);
+		Restart();
+		Assert.Equal(eyes + total, GV.vWeapon.CntEyes);
+	}
+
+	[Fact]
+	public void AWinsHomeOpensTheNextLevelAndNextLevelPlaysIt()
+	{
+		New();
+		Strong();
+		Play();
+		Win();
+		Do("click onHome", "wait 0.1");
+		Assert.True(Active("LevelController"));
+		Assert.True(Get<lvlctl>("lvl2").sLvlNum.gameObject.activeSelf);
+		Play(2);
+		Win();
+		Do("click uiNextLevel", "wait 0.1");
+		Assert.Equal("EASY Level 3", Text("uiLVLshower"));
+		Assert.Equal(3, GV.vSave.MaxOpenLevel);
+	}
+
+	[Fact]
+	public void PauseStopsTimeAndTheMusicSliderSetsTheVolumeAtOnce()
+	{
+		New();
+		Play();
+		Do("click onPause");
+		Assert.Equal(0, Time.timeScale);
+		Assert.Equal(0.2f, Get<UIScrollBar>("uiMusic").value);
+		float progress = Get<UIScrollBar>("uiGameProgress").value;
+		Do("wait 1");
+		Assert.Equal(progress, Get<UIScrollBar>("uiGameProgress").value);
+		var at = GV.GM.UI1.uiCamera.WorldToScreenPoint(Find("uiMusic").transform.position);
+		Do($"tap {at.x + 50 * Screen.height / 440f} {at.y}");
+		Assert.Equal(0.75f, Get<UIScrollBar>("uiMusic").value, 3);
+		Assert.Equal(0.75f, GV.MainCamera.GetComponent<AudioSource>().volume, 3);
+		Do("click onUnPause");
+		Assert.Equal(1, Time.timeScale);
+		Assert.Equal(tStatus.run, GV.GameStatus);
+		Do("click onPause");
+		Assert.Equal(0.75f, Get<UIScrollBar>("uiMusic").value, 3);
+	}
+
+	[Fact]
+	public void DonatingReachesTheStoreWhichAnswersUnpaid()
+	{
+		New();
+		Play();
+		Do("click onDonateMenu");
+		Assert.Equal(tStatus.pause, GV.GameStatus);
+		Do("click onUnDonateMenu");
+		Assert.Equal(tStatus.run, GV.GameStatus);
+		Assert.False(Active("uiDonateMenu"));
+		Do("click onDonateMenu", "click onDoDonate");
+		Assert.False(Active("uiDonateMenu"));
+		Assert.Equal("Sorry, error!", Text("ThxMenuText1"));
+		Assert.Equal("error with code: " + SoomlaStore.BillingUnavailable, Text("ThxMenuText2"));
+		Do("click onUnThxMenu");
+		Assert.False(Active("ThxMenu"));
+	}
+
+	[Fact]
+	public void APaidDonationShowsTheThanksAsTheyAre()
+	{
+		SoomlaStore.SetMarketAnswersPaid(true);
+		try
+		{
+			New();
+			Play();
+			Do("click onDonateMenu", "click onDoDonate");
+			Assert.Equal("Thank you!", Text("ThxMenuText1"));
+		}
+		finally { SoomlaStore.SetMarketAnswersPaid(false); }
+	}
+
+	[Fact]
+	public void AFrozenEnemyStandsStillThenThaws()
+	{
+		New();
+		Buy(5);
+		Play();
+		var enemy = Spawn(6);
+		Do("wait 0.2", "click Btn 2", "wait 1");
+		Assert.True(enemy.Frozen);
+		Vector3 at = enemy.transform.position;
+		Do("wait 3");
+		Assert.Equal(at, enemy.transform.position);
+		Do("wait 2");
+		Assert.False(enemy.Frozen);
+		Assert.Equal(Color.white, enemy.CurrSpriteRen.color);
+		Assert.NotEqual(at, enemy.transform.position);
 	}
 }
