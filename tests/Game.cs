@@ -101,18 +101,15 @@ static class Game
 	{
 		var near = Enemies.OrderBy(e => e.transform.position.magnitude).FirstOrDefault();
 		Vector3 aim = near != null ? near.transform.position : Vector3.up;
-		if (Boss != null && (near == null || near.transform.position.magnitude > 3))
-		{
-			Vector3 at = Boss.transform.position;
-			aim = at + (at - lastBoss) / Time.fixedDeltaTime * (at.magnitude / 20 + 0.1f);
-			lastBoss = at;
-		}
+		Vector3 at = Boss != null ? Boss.transform.position : Vector3.zero, lead = (at - lastBoss) / Time.fixedDeltaTime;
+		lastBoss = at;
+		if (Boss != null && (near == null || near.transform.position.magnitude > 4)) aim = at + lead * (at.magnitude / 20 + 0.1f);
 		return aim.normalized * 3;
 	}
 
 	/// <summary>Plays the level out, defending the turret, until the main boss dies.</summary>
 	public static void Win()
 	{
-		Assert.True(Until(() => GV.GameStatus == tStatus.win, 300, Threat), $"status {GV.GameStatus}, HP {Turret.currHP}");
+		Assert.True(Until(() => GV.GameStatus == tStatus.win, 300, Threat), $"status {GV.GameStatus} at {Time.time}, boss HP {Boss?.currHP}");
 	}
 }

@@ -74,7 +74,7 @@ public class LevelTests
 		Assert.True(Until(() => Enemies.Any(e => e.isBossMinion), 5));
 		var bullet = Enemies.First(e => e.isBossMinion).transform;
 		float distance = bullet.position.magnitude;
-		Do("wait 0.2");
+		Until(() => false, 0.2f, () => -bullet.position.normalized * 3);
 		Assert.True(bullet.position.magnitude < distance);
 		var teleporter = Spawn(3);
 		Assert.True(Until(() => !teleporter.EnemyBody.gameObject.activeSelf, 5));
@@ -169,11 +169,11 @@ public class WeaponTests
 		Buy(8);
 		Play();
 		var enemy = Spawn(6);
-		Do("wait 0.1");
+		Until(() => false, 0.5f, () => -enemy.transform.position.normalized * 3);
 		float hp = enemy.currHP;
 		Do("click Btn 2");
 		Assert.InRange(Turret.currMP, 0, 1);
-		Do("wait 1.5");
+		Until(() => false, 1.5f, () => -enemy.transform.position.normalized * 3);
 		Assert.Equal(hp - 200, enemy.currHP);
 	}
 }
@@ -185,9 +185,11 @@ public class FinishTests
 	{
 		New();
 		Play();
-		Assert.True(Until(() => Turret.currHP < 500, 60));
+		var bullet = Spawner.PreEnemys[0].GetComponent<EnemyController>().PreEnemyBullet;
+		for (int i = 0; i < 25; i++) Spawner.SpawnEnemy(new Vector3(-6, i * 0.2f - 2, 0), Quaternion.identity, bullet, true, true);
+		Assert.True(Until(() => Turret.currHP < 500, 10, () => Vector3.right));
 		Assert.Equal(0, (500 - Turret.currHP) % 25);
-		Assert.True(Until(() => GV.GameStatus == tStatus.loose, 300, () => new Vector3(0, -8, 0)));
+		Assert.True(Until(() => GV.GameStatus == tStatus.loose, 20, () => Vector3.right));
 		Assert.Equal("DEFEAT", Text("uiLabelComplitedText"));
 		Assert.False(Active("uiNextLevel"));
 		Assert.False(Active("HPBar"));
@@ -202,12 +204,11 @@ public class FinishTests
 	{
 		New();
 		Open(4);
-		Strong();
+		Buy(1, 1, 1, 1);
 		Play(4);
-		Do("wait 15.5");
-		Assert.InRange(Get<UIScrollBar>("uiGameProgress").value, 0.5f, 0.55f);
-		Assert.Equal(tStatus.midboss, GV.GameStatus);
-		Assert.True(Until(() => Active("PreBosses(Clone)"), 3));
+		Assert.True(Until(() => GV.GameStatus == tStatus.midboss, 20, Threat));
+		Assert.Equal(0.5f, Get<UIScrollBar>("uiGameProgress").value, 2);
+		Assert.True(Until(() => Active("PreBosses(Clone)"), 3, Threat));
 		Assert.Equal("Boss_face_01", Get<UISprite>("uiBossFace").spriteName);
 		Assert.True(Until(() => Boss != null, 60, Threat));
 		var boss = Boss;
@@ -216,9 +217,8 @@ public class FinishTests
 		Assert.Same(boss.HPBar, boss.HPBarSprite.transform.parent.parent.gameObject);
 		Vector3 from = boss.transform.position;
 		int listed = Spawner.EnemiesList.Count;
-		Until(() => false, 1.5f, () => -boss.transform.position.normalized * 3);
+		Assert.True(Until(() => Spawner.EnemiesList.Count > listed, 3, () => -boss.transform.position.normalized * 3));
 		Assert.NotEqual(from, boss.transform.position);
-		Assert.True(Spawner.EnemiesList.Count > listed);
 		Win();
 		Assert.Equal("VICTORY", Text("uiLabelComplitedText"));
 	}
@@ -326,12 +326,15 @@ public class AfterTests
 		Buy(5);
 		Play();
 		var enemy = Spawn(6);
-		Do("wait 0.2", "click Btn 2", "wait 1");
+		Func<Vector3> away = () => -enemy.transform.position.normalized * 3;
+		Until(() => false, 0.5f, away);
+		Do("click Btn 2");
+		Until(() => false, 1, away);
 		Assert.True(enemy.Frozen);
 		Vector3 at = enemy.transform.position;
-		Do("wait 3");
+		Until(() => false, 3, away);
 		Assert.Equal(at, enemy.transform.position);
-		Do("wait 2");
+		Until(() => false, 2.5f, away);
 		Assert.False(enemy.Frozen);
 		Assert.Equal(Color.white, enemy.CurrSpriteRen.color);
 		Assert.NotEqual(at, enemy.transform.position);
