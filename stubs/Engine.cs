@@ -115,7 +115,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
-		public string tag => gameObject.tag;
 		public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
 		public T GetComponentInChildren<T>() where T : class => gameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() where T : class => gameObject.GetComponentsInChildren<T>();
@@ -200,12 +199,6 @@ namespace UnityEngine
 		{
 			get => parentValue == null ? localRotation : parentValue.rotation * localRotation;
 			set => localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
-		}
-
-		public Vector3 eulerAngles
-		{
-			get => rotation.eulerAngles;
-			set => rotation = Quaternion.Euler(value.x, value.y, value.z);
 		}
 
 		public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);

@@ -99,9 +99,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public float distance;
 		public Collider collider;
-		public Transform transform => collider.transform;
 	}
 
 	public static class LayerMask
@@ -156,7 +154,7 @@ namespace UnityEngine
 				if (t.HasValue && t.Value < best)
 				{
 					best = t.Value;
-					hit = new RaycastHit { point = ray.origin + ray.direction * t.Value, distance = t.Value, collider = c };
+					hit = new RaycastHit { point = ray.origin + ray.direction * t.Value, collider = c };
 				}
 			}
 			return hit.collider != null;
@@ -208,7 +206,7 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public string sortingLayerName = "Default";
-		public bool isVisible { get; private set; }
+		bool isVisible;
 
 		/// <summary>An object whose renderer leaves the main camera's view gets OnBecameInvisible.</summary>
 		internal static void CheckVisibility()

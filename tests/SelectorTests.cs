@@ -111,8 +111,12 @@ public class SelectorTests
 	}
 
 	[Fact]
-	public void TheStartProgramTakesTypedCommandsUntilExitStopsTheStore()
+	public void ExitStopsTheStoreAndEndsTheStartProgram()
 	{
+		New();
+		Do("click onExit");
+		Assert.False(Soomla.Store.SoomlaStore.IabServiceStarted);
+		Assert.True(Application.quitting);
 		var play = Process.Start(new ProcessStartInfo("dotnet", $"Play.dll {Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())}")
 		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false });
 		play.StandardInput.Write("show\nclick onExit\nshow\n");
