@@ -77,12 +77,37 @@ public class LevelTests
 		Until(() => false, 0.2f, () => -bullet.position.normalized * 3);
 		Assert.True(bullet.position.magnitude < distance);
 		var teleporter = Spawn(3);
+		var body = teleporter.GetComponentInChildren<SphereCollider>();
 		Assert.True(Until(() => !teleporter.EnemyBody.gameObject.activeSelf, 5));
-		Vector3 before = teleporter.transform.position;
+		Assert.False(body.enabled);
 		Assert.True(Until(() => teleporter.EnemyBody.gameObject.activeSelf, 2));
-		Do("wait 0.1");
-		Assert.True(Vector3.Distance(before, teleporter.transform.position) > 0.5f);
+		Assert.True(body.enabled);
 		Assert.True(Until(() => Enemies.Any(e => e.TypeGift != tGifts.none), 20));
+	}
+}
+
+public class BossTests
+{
+	[Fact]
+	public void TheTeleportingBossCanBeFrozenAndThenJumps()
+	{
+		New();
+		Open(2);
+		Buy(5);
+		Play(2);
+		Assert.True(Until(() => Boss != null, 60, Threat));
+		var boss = Boss;
+		Func<Vector3> away = () => -boss.transform.position.normalized * 3;
+		Do("click Btn 2");
+		Assert.True(Until(() => boss.Frozen, 2, away));
+		Vector3 at = boss.transform.position;
+		Until(() => false, 2, away);
+		Assert.Equal(at, boss.transform.position);
+		Assert.True(Until(() => !boss.Frozen, 5, away));
+		Assert.True(Until(() => !boss.BossBody.gameObject.activeSelf, 10, away));
+		Assert.False(boss.GetComponent<BoxCollider>().enabled);
+		Assert.True(Until(() => boss.BossBody.gameObject.activeSelf, 2, away));
+		Assert.True(boss.GetComponent<BoxCollider>().enabled);
 	}
 }
 
@@ -191,6 +216,8 @@ public class FinishTests
 		Assert.Equal(0, (500 - Turret.currHP) % 25);
 		Assert.True(Until(() => GV.GameStatus == tStatus.loose, 20, () => Vector3.right));
 		Assert.Equal("DEFEAT", Text("uiLabelComplitedText"));
+		Assert.Equal("0", Text("uiCountEyesLives"));
+		Assert.InRange(int.Parse(Text("uiCountEyesEnemies")), 0, 15);
 		Assert.False(Active("uiNextLevel"));
 		Assert.False(Active("HPBar"));
 		Do("click onRestart", "wait 0.1");

@@ -74,7 +74,10 @@ public class SelectorTests
 		Assert.False(Active("uiPreviewUpgBtn"));
 		Do("click Btn 1", "click uiPreviewUpgBtn");
 		Assert.False(GV.vWeapon.Weapons[0, 1].Locked);
+		Do("click Btn 2");
+		Assert.Equal("500", Text("uiPreviewCost"));
 		Assert.Equal("1/5", Get<WeaponButton>("PreUpgradeButton(Clone)").cLvl.text);
+		Assert.False(Get<WeaponButton>("PreUpgradeButton(Clone)", 2).cLockImg.gameObject.activeSelf);
 		Do("click onUpgradeClose");
 		Assert.False(Active("uiUpgradeMenu"));
 		Restart();
