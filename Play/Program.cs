@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -37,7 +38,7 @@ public static class Commands
 		switch (words[0])
 		{
 			case "click" when words.Length > 1:
-				int n = words.Length > 2 ? int.Parse(words[2]) : 1;
+				int n = words.Length > 2 ? int.Parse(words[2], CultureInfo.InvariantCulture) : 1;
 				var target = Player.Objects.Where(o => o.name == words[1]).Skip(n - 1).FirstOrDefault();
 				if (target == null) { output.WriteLine($"no active object {words[1]} {n}"); return; }
 				UICamera.hoveredObject = target;
@@ -45,14 +46,14 @@ public static class Commands
 				Frame();
 				break;
 			case "tap" when words.Length > 2:
-				Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0);
+				Input.mousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0);
 				Input.mouseHeld = Input.mouseUp = true;
 				UICamera.Tap(Input.mousePosition);
 				Frame();
 				Input.mouseHeld = Input.mouseUp = false;
 				break;
 			case "wait" when words.Length > 1:
-				Player.Wait(float.Parse(words[1]));
+				Player.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
 			case "show":
 				Show(output);

@@ -67,7 +67,7 @@ namespace UnityEngine
 			if (activeSelfValue == value) return;
 			activeSelfValue = value;
 			if (value) Player.Activate(this);
-			else Player.Deactivate(this);
+			else Player.Deactivate();
 		}
 
 		public T GetComponent<T>() where T : class => components.OfType<T>().FirstOrDefault();
@@ -328,7 +328,7 @@ namespace UnityEngine
 			foreach (var child in go.transform.children.ToList()) Activate(child.gameObject);
 		}
 
-		internal static void Deactivate(GameObject go) =>
+		internal static void Deactivate() =>
 			coroutines.RemoveAll(co => !co.owner.gameObject.activeInHierarchy);
 
 		/// <summary>Destroys every object and builds the named scene; Awake follows for the active ones.</summary>
@@ -438,8 +438,7 @@ namespace UnityEngine
 			copy.name = source.name + "(Clone)";
 			if (position.HasValue) { copy.transform.position = position.Value; copy.transform.rotation = rotation; }
 			else { copy.transform.position = source.transform.position; copy.transform.rotation = source.transform.rotation; }
-			copy.SetActive(false);
-			copy.SetActive(source.activeSelf);
+			Player.Activate(copy);
 			return map[original];
 		}
 

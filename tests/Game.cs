@@ -81,7 +81,7 @@ static class Game
 	public static void TapAt(Vector3 world)
 	{
 		var s = GV.MainCamera.WorldToScreenPoint(world);
-		Do($"tap {s.x} {s.y}");
+		Do(FormattableString.Invariant($"tap {s.x} {s.y}"));
 	}
 
 	/// <summary>Frames until the condition holds, at most the given seconds of game time; each frame taps where aim says.</summary>

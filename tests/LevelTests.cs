@@ -304,7 +304,7 @@ public class AfterTests
 		Do("wait 1");
 		Assert.Equal(progress, Get<UIScrollBar>("uiGameProgress").value);
 		var at = GV.GM.UI1.uiCamera.WorldToScreenPoint(Find("uiMusic").transform.position);
-		Do($"tap {at.x + 50 * Screen.height / 440f} {at.y}");
+		Do(FormattableString.Invariant($"tap {at.x + 50 * Screen.height / 440f} {at.y}"));
 		Assert.Equal(0.75f, Get<UIScrollBar>("uiMusic").value, 3);
 		Assert.Equal(0.75f, GV.MainCamera.GetComponent<AudioSource>().volume, 3);
 		Do("click onUnPause");
