@@ -347,12 +347,12 @@ namespace UnityEngine
 			foreach (var o in objects.Where(o => o.transform.parent == null).ToList()) Activate(o);
 		}
 
-		static IEnumerable<MonoBehaviour> Live() => objects.Where(o => o.activeInHierarchy)
-			.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
+		/// <summary>The components of a type on the objects active in the hierarchy, as a list taken now.</summary>
+		internal static List<T> Live<T>() => Objects.SelectMany(o => o.components.OfType<T>()).ToList();
 
 		static void Each(string message)
 		{
-			foreach (var b in Live())
+			foreach (var b in Live<MonoBehaviour>())
 				if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Call(b, message);
 		}
 
@@ -371,7 +371,7 @@ namespace UnityEngine
 			frameCount++;
 			Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
-			foreach (var b in Live())
+			foreach (var b in Live<MonoBehaviour>())
 				if (b.enabled && !b.started && b.awoken && b.gameObject.activeInHierarchy) { b.started = true; Call(b, "Start"); }
 			Each("FixedUpdate");
 			Physics.Step();

@@ -112,15 +112,14 @@ namespace UnityEngine
 	{
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-		internal static List<Collider> Live() => Player.objects.Where(o => o.activeInHierarchy)
-			.SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+		internal static List<Collider> Live() => Player.Live<Collider>().Where(c => c.enabled).ToList();
 
 		internal static void Reset() => touching.Clear();
 
 		/// <summary>Moves rigidbodies, then sends OnTriggerEnter to both sides of each new overlap that has a trigger.</summary>
 		internal static void Step()
 		{
-			foreach (var body in Player.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody>()).ToList())
+			foreach (var body in Player.Live<Rigidbody>())
 			{
 				body.velocity = body.velocity + body.force * (Time.fixedDeltaTime / body.mass);
 				body.force = Vector3.zero;
@@ -184,7 +183,7 @@ namespace UnityEngine
 		/// <summary>Sends OnParticleCollision once a play to each collider that the growing wave reaches.</summary>
 		internal static void StepAll()
 		{
-			var systems = Player.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<ParticleSystem>())
+			var systems = Player.Live<ParticleSystem>()
 				.Where(p => p.isPlaying && Player.HasMessage(p.gameObject, "OnParticleCollision")).ToList();
 			if (systems.Count == 0) return;
 			var live = Physics.Live();
@@ -213,7 +212,7 @@ namespace UnityEngine
 		{
 			var cam = Camera.main;
 			if (cam == null) return;
-			foreach (var r in Player.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Renderer>()).ToList())
+			foreach (var r in Player.Live<Renderer>())
 			{
 				bool was = r.isVisible;
 				r.isVisible = r.enabled && cam.Sees(r.transform.position);
