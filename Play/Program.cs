@@ -30,11 +30,19 @@ public static class Program
 
 public static class Commands
 {
-	/// <summary>click NAME [N], tap X Y, wait S, show.</summary>
+	const string Usage = "commands: click NAME [N] | tap X Y | wait S | show";
+
+	/// <summary>click NAME [N], tap X Y, wait S, show; a number that does not read answers with the usage line.</summary>
 	public static void Run(string line, TextWriter output)
 	{
 		var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0) return;
+		try { Run(words, output); }
+		catch (Exception e) when (e is FormatException || e is OverflowException) { output.WriteLine(Usage); }
+	}
+
+	static void Run(string[] words, TextWriter output)
+	{
 		switch (words[0])
 		{
 			case "click" when words.Length > 1:
@@ -50,7 +58,6 @@ public static class Commands
 				Input.mouseHeld = Input.mouseUp = true;
 				UICamera.Tap(Input.mousePosition);
 				Frame();
-				Input.mouseHeld = Input.mouseUp = false;
 				break;
 			case "wait" when words.Length > 1:
 				Player.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
@@ -59,15 +66,18 @@ public static class Commands
 				Show(output);
 				break;
 			default:
-				output.WriteLine("commands: click NAME [N] | tap X Y | wait S | show");
+				output.WriteLine(Usage);
 				break;
 		}
 	}
 
+	/// <summary>The command's frame; while a frame loads a scene, one more runs, so the scene has started before it is shown.</summary>
 	static void Frame()
 	{
-		Player.Frame();
+		bool loaded = Player.Frame();
 		UICamera.hoveredObject = null;
+		Input.mouseHeld = Input.mouseUp = false;
+		while (loaded) loaded = Player.Frame();
 	}
 
 	/// <summary>Every active widget with its text, sprite, toggle or bar value; every active sprite with its screen position.</summary>

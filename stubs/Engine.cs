@@ -365,8 +365,8 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>One frame: Start, FixedUpdate, physics, Update, coroutines, LateUpdate, particles, visibility, destroys, loading.</summary>
-		public static void Frame()
+		/// <summary>One frame: Start, FixedUpdate, physics, Update, coroutines, LateUpdate, particles, visibility, destroys, loading; true where it loaded a scene.</summary>
+		public static bool Frame()
 		{
 			frameCount++;
 			Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
@@ -386,7 +386,9 @@ namespace UnityEngine
 			Renderer.CheckVisibility();
 			foreach (var (obj, at) in pendingDestroys.ToList())
 				if (at <= Time.time) { pendingDestroys.Remove((obj, at)); DestroyNow(obj); }
-			if (Application.levelToLoad != null) LoadLevel(Application.levelToLoad);
+			if (Application.levelToLoad == null) return false;
+			LoadLevel(Application.levelToLoad);
+			return true;
 		}
 
 		public static void Wait(float seconds)

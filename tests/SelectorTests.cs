@@ -47,8 +47,14 @@ public class SelectorTests
 		Do("click onUpgradeClick", "click lvl2", "wait 0.1");
 		Assert.True(Active("LevelController"));
 		Do("click onUpgradeClose");
-		Play(2);
-		Assert.Equal("EASY Level 2", Text("uiLVLshower"));
+		Out.GetStringBuilder().Clear();
+		Do("click lvl2", "show");
+		var shown = Out.ToString();
+		Assert.Contains("uiLVLshower text \"EASY Level 2\"", shown);
+		Assert.Contains("uiHeroHP value 1.00", shown);
+		Assert.Contains("uiHeroMP value 1.00", shown);
+		foreach (var menu in new[] { "onUnPause", "onUnDonateMenu", "onUnThxMenu", "uiLabelComplitedText" })
+			Assert.DoesNotContain(menu, shown);
 	}
 
 	[Fact]
