@@ -147,6 +147,7 @@ public class BossController : MonoBehaviour {
 	/// Positive adjust heals, capped at maxHP; negative damages, floored at 0.
 	/// </summary>
 	public void ChangeHP (float adjust) {
+		if(bKilled) return;
 		if(currHP+adjust>maxHP) {				//if nough reloaded
 			currHP=maxHP;
 		}

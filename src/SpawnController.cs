@@ -93,9 +93,8 @@ public class SpawnController : MonoBehaviour {
 			return;
 		SpawnReload = SpawnCoolDown;
 		
-		// Random.Range with ints excludes the upper bound, so the last background spawn point is
-		// never picked.
-		SP = SpawnPoinsBG[Random.Range(0, SpawnPoinsBG.Length-1)].transform;
+		// Random.Range with ints excludes the upper bound, so Length picks any background spawn point.
+		SP = SpawnPoinsBG[Random.Range(0, SpawnPoinsBG.Length)].transform;
 		Vector3 CurrPos = SP.position;
 		CurrPos.z = GV.GM.TurretC.transform.position.z;
 
@@ -108,8 +107,8 @@ public class SpawnController : MonoBehaviour {
 
 		if(GiftSpawnReload <= 0)
 		{
-			// Upper bound is exclusive, so the last entry of the level's pool is never chosen.
-			int PrototipGift = Random.Range(0, ListGifts[GV.vSave.CurrLevel-1].Count-1);
+			// Upper bound is exclusive, so Count lets any entry of the level's pool be chosen.
+			int PrototipGift = Random.Range(0, ListGifts[GV.vSave.CurrLevel-1].Count);
 			go.GetComponent<EnemyController>().TypeGift = ListGifts[GV.vSave.CurrLevel-1][PrototipGift];
 			// The gift delay grows with the difficulty value, e.g. 5 to 10 seconds times 6 on hard
 			// gives 30 to 60.

@@ -135,6 +135,7 @@ public class UIManager : MonoBehaviour {
 			}
 		    GV.vSave.CurrLevel++;
 		}
+		Time.timeScale = 1;
 		GV.Save();
 		Application.LoadLevel("Level_selector");
 	}
@@ -150,6 +151,7 @@ public class UIManager : MonoBehaviour {
 		    GV.vSave.CurrLevel++;
 		}
 		GV.Save();
+		Time.timeScale = 1;
 		GV.NeedUpgrade = true;
 		Application.LoadLevel("Level_selector");
 	}

@@ -237,6 +237,14 @@ public class FinishTests
 		Assert.Equal(0.5f, Get<UIScrollBar>("uiGameProgress").value, 2);
 		Assert.True(Until(() => Active("PreBosses(Clone)"), 3, Threat));
 		Assert.Equal("Boss_face_01", Get<UISprite>("uiBossFace").spriteName);
+		var mid = Player.Objects.Select(o => o.GetComponent<BossController>()).First(b => b != null);
+		Func<Vector3> atMid = () => mid.transform.position.normalized * 3;
+		Assert.True(Until(() => mid.bKilled, 30, atMid));
+		Vector3 died = mid.transform.position;
+		var blasts = Player.Objects.Where(o => o.name == "Explotions(Clone)").ToHashSet();
+		int before = blasts.Count;
+		Assert.True(Until(() => { blasts.UnionWith(Player.Objects.Where(o => o.name == "Explotions(Clone)" && (o.transform.position - died).magnitude < 3)); return mid == null; }, 3, atMid));
+		Assert.InRange(blasts.Count - before, 0, 7);
 		Assert.True(Until(() => Boss != null, 60, Threat));
 		var boss = Boss;
 		Assert.Equal("Boss_face_03", Get<UISprite>("uiBossFace").spriteName);
@@ -271,6 +279,8 @@ public class AfterTests
 		int total = int.Parse(Text("uiCountEyesEnemies")) + int.Parse(Text("uiCountEyesLives"));
 		Assert.Equal(total.ToString(), Text("uiCountEyesTotal"));
 		Assert.Equal(eyes + total, GV.vWeapon.CntEyes);
+		Do("click onDonateMenu", "click onHome");
+		Assert.Equal(1, Time.timeScale);
 		Restart();
 		Assert.Equal(eyes + total, GV.vWeapon.CntEyes);
 	}
