@@ -150,8 +150,8 @@ public class UIManager : MonoBehaviour {
 			}
 		    GV.vSave.CurrLevel++;
 		}
-		GV.Save();
 		Time.timeScale = 1;
+		GV.Save();
 		GV.NeedUpgrade = true;
 		Application.LoadLevel("Level_selector");
 	}
