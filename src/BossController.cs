@@ -190,7 +190,7 @@ public class BossController : MonoBehaviour {
         GameObject currProtoExplotion=GV.GM.Explotions[1];
 		Vector3 V3=tr.position;
 		V3.z=-1.5f;
-		GameObject Expl=Instantiate(currProtoExplotion, V3, tr.rotation) as GameObject;
+		GameObject Expl=Instantiate(currProtoExplotion, V3, tr.rotation);
 		if(!Expl.activeSelf) Expl.SetActive(true);
 		yield return new WaitForSeconds(1.0f);
 		Destroy(Expl);
@@ -204,7 +204,7 @@ public class BossController : MonoBehaviour {
 		GameObject currProtoExplotion=GV.GM.Explotions[0];
 		Vector3 V3=tr.position;
 		V3.z=-1.5f;
-		GameObject Expl=Instantiate(currProtoExplotion, V3, tr.rotation) as GameObject;
+		GameObject Expl=Instantiate(currProtoExplotion, V3, tr.rotation);
 		if(!Expl.activeSelf) Expl.SetActive(true);
 		// Seven extra explosions scattered within ±2 units; these are never destroyed here.
 		for(int i=0; i<7; i++) {
@@ -213,7 +213,7 @@ public class BossController : MonoBehaviour {
 			V3.x+=Random.Range(-2f,2f);
 			V3.y+=Random.Range(-2f,2f);
 			AudioSource.PlayClipAtPoint(KillBoss, V3, GV.vSave.VolumeSound);
-			Expl=Instantiate(currProtoExplotion, V3, tr.rotation) as GameObject;
+			Expl=Instantiate(currProtoExplotion, V3, tr.rotation);
 			if(!Expl.activeSelf) Expl.SetActive(true);
 		}
 		yield return new WaitForSeconds(2.0f);

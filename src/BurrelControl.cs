@@ -42,7 +42,7 @@ public class BurrelControl : MonoBehaviour {
 		foreach (Transform CurrSpawnPoint in BulletSpawnPoints) {
 		        AudioSource.PlayClipAtPoint(TurretShoot, tr.position, GV.vSave.VolumeSound);
 			if(!OneTrigger) anim.SetTrigger("Shoot");
-		        GameObject bullet = Instantiate(PreBullet, CurrSpawnPoint.position, CurrSpawnPoint.rotation) as GameObject;
+		        GameObject bullet = Instantiate(PreBullet, CurrSpawnPoint.position, CurrSpawnPoint.rotation);
 			// Bullets share the prefab's parent so they sit in the same hierarchy.
 			bullet.transform.parent=PreBullet.transform.parent;
 			if(!bullet.activeSelf) bullet.SetActive(true);

@@ -361,7 +361,7 @@ public class EnemyController : MonoBehaviour
 		
 		Vector3 tmpV3 = tr.position;
 		tmpV3.z = -1.5f;		
-		GameObject Expl = (GameObject)Instantiate(currProtoExplotion, tmpV3, tr.rotation);
+		GameObject Expl = Instantiate(currProtoExplotion, tmpV3, tr.rotation);
 		if(!Expl.activeSelf)
 		{
 			Expl.SetActive(true);
@@ -382,7 +382,7 @@ public class EnemyController : MonoBehaviour
 		
 		Vector3 tmpV3 = tr.position;
 		tmpV3.z = -1.5f;		
-		GameObject Expl = (GameObject)Instantiate(currProtoExplotion, tmpV3, tr.rotation);
+		GameObject Expl = Instantiate(currProtoExplotion, tmpV3, tr.rotation);
 		if(!Expl.activeSelf)
 		{
 			Expl.SetActive(true);

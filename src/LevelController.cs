@@ -80,7 +80,7 @@ public class LevelController : MonoBehaviour
                 // Incremented first, so levels are numbered from 1; button names and the star
                 // array index depend on that.
                 LevelCounter++;
-                GameObject newButton = (GameObject)Instantiate(PreLvlBtn);
+                GameObject newButton = Instantiate(PreLvlBtn);
                 lvlctl LevelButton = newButton.GetComponent<lvlctl>();
                 LevelButton.lvl = LevelCounter;
                 // onLvLClick reads the level number back from this name by skipping the first

@@ -121,7 +121,7 @@ public class SpawnController : MonoBehaviour {
 	/// </summary>
 	public GameObject SpawnEnemy(Vector3 SpawnPos, Quaternion SpawnRot, GameObject SpawnProto, bool IsBossMin, bool IsBullet = false)
 	{
-		GameObject go = Instantiate(SpawnProto, SpawnPos, SpawnRot) as GameObject;
+		GameObject go = Instantiate(SpawnProto, SpawnPos, SpawnRot);
 		go.transform.parent = EnemiesParent;
 		go.transform.localScale = EnemiesParent.transform.localScale; 
 		
@@ -136,7 +136,7 @@ public class SpawnController : MonoBehaviour {
 		
 		if(SpawnedEnemyTMP.ShieldIndex!=-1)
 		{
-			GameObject go2 = (GameObject) Instantiate(Shields[SpawnedEnemyTMP.ShieldIndex], SpawnedEnemyTMP.ShieldSP.position, Quaternion.identity);
+			GameObject go2 = Instantiate(Shields[SpawnedEnemyTMP.ShieldIndex], SpawnedEnemyTMP.ShieldSP.position, Quaternion.identity);
 	        go2.transform.parent = SpawnedEnemyTMP.ShieldSP.parent;
 			go2.SetActive(true);
 		}
@@ -149,7 +149,7 @@ public class SpawnController : MonoBehaviour {
 	
 	public void DoGift(Vector3 GiftPos, tGifts TypeGift)
 	{
-		GameObject cloneGift = Instantiate(goPreGift, GiftPos, goPreGift.transform.rotation) as GameObject;
+		GameObject cloneGift = Instantiate(goPreGift, GiftPos, goPreGift.transform.rotation);
 		cloneGift.transform.parent = goPreGift.transform.parent;
 		
 		GiftsList.Add (cloneGift);
@@ -193,7 +193,7 @@ public class SpawnController : MonoBehaviour {
 			CurBossInt = Mathf.Min(GV.vSave.CurrLevel-1 - 2, PreBosses.Length-1 - 2);
 		}
 		
-		GameObject CurrBoss = Instantiate(PreBosses[CurBossInt], SPV3, PreBosses[CurBossInt].transform.rotation) as GameObject;
+		GameObject CurrBoss = Instantiate(PreBosses[CurBossInt], SPV3, PreBosses[CurBossInt].transform.rotation);
 		if(!CurrBoss.activeSelf)
 			CurrBoss.SetActive(true);
 		
@@ -201,7 +201,7 @@ public class SpawnController : MonoBehaviour {
 		BossBody.bMidBosss = bMidBoss;
 
         // spawn new hp bar for boss
-		GameObject NewHPBossBar = (GameObject)Instantiate( PreHPBossBar );
+		GameObject NewHPBossBar = Instantiate( PreHPBossBar );
 		NewHPBossBar.transform.parent = PreHPBossBar.transform.parent;
 		NewHPBossBar.transform.localScale = PreHPBossBar.transform.localScale;
 		NewHPBossBar.transform.localPosition = PreHPBossBar.transform.localPosition;

@@ -182,7 +182,7 @@ public class TurretControl : MonoBehaviour {
 
         Vector3 tmpV3 = this.tr.position;
         tmpV3.z = -1.5f;
-		GameObject Expl = (GameObject) Instantiate(currProtoExplotion, tmpV3, tr.rotation);
+		GameObject Expl = Instantiate(currProtoExplotion, tmpV3, tr.rotation);
 		if(!Expl.activeSelf)
 			Expl.SetActive(true);	
 		yield return new WaitForSeconds(1.0f);
@@ -272,7 +272,7 @@ public class TurretControl : MonoBehaviour {
 		}
 		else
 		{
-			GameObject AOE = (GameObject ) Instantiate(PreAOEs[prototip], posAOE, tr.rotation);
+			GameObject AOE = Instantiate(PreAOEs[prototip], posAOE, tr.rotation);
 			AudioSource.PlayClipAtPoint(AOE.GetComponent<PartController>().aAOE, this.tr.position, GV.vSave.VolumeSound + 0.2f);
 			if(!AOE.activeSelf)
 				AOE.SetActive(true);
@@ -286,7 +286,7 @@ public class TurretControl : MonoBehaviour {
 		// Fires two waves plus one per NumInTree of weapon 4, 0.1 seconds apart.
 		for (int i = 0; i < (2 + GV.GetCurrWeapon(4).NumInTree); i++)
 		{
-			GameObject AOE = (GameObject ) Instantiate(PreAOEs[2], posAOE, tr.rotation);
+			GameObject AOE = Instantiate(PreAOEs[2], posAOE, tr.rotation);
 			AudioSource.PlayClipAtPoint(AOE.GetComponent<PartController>().aAOE, this.tr.position, GV.vSave.VolumeSound + 0.2f);
 			if(!AOE.activeSelf)
 				AOE.SetActive(true);

@@ -55,7 +55,7 @@ public class UpgradesController : MonoBehaviour
                 {
                     if (WeaponsArray[i, j].Visible)
                     {
-                        GameObject newButton = (GameObject)Instantiate(PreUpgradeButton);
+                        GameObject newButton = Instantiate(PreUpgradeButton);
 
                         newButton.SetActive(true);
                         newButton.transform.parent = PreUpgradeButton.transform.parent;
