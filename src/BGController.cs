@@ -16,9 +16,9 @@ public class BGController : MonoBehaviour {
 	}
 	void FixedUpdate () {
 		if(GV.GameStatus!=tStatus.run&&GV.GameStatus!=tStatus.boss&&GV.GameStatus!=tStatus.midboss) return;
-		float D_empty=Vector3.Angle(tr.position, GV.TerrClick+tr.position);
+		float angle=Vector3.Angle(tr.position, GV.TerrClick+tr.position);
 		// Zero angle means no steering input, so the layer holds still.
-		if(D_empty!=0) {
+		if(angle!=0) {
 			tr.RotateAround(tr.position, new Vector3(GV.TerrClick.y,-GV.TerrClick.x,0), Mathf.LerpAngle(0, -2, rotationSpeed)*Mathf.Deg2Rad);
 		}
 	}

@@ -23,7 +23,7 @@ public class BossController : MonoBehaviour {
 	public float maxHP=300;
 
 	public bool bInit=true;
-	private float StartAngel;
+	private float StartAngle;
 	private float StartTime;
 	private float OrbitX;
 	private float OrbitY;
@@ -32,7 +32,7 @@ public class BossController : MonoBehaviour {
 	private int MoveDir;
 	private float MinionSpawnReload;
 	public Animator anim;
-	public Transform BossMinionsSpawn;				//bats pivot fixed start angel
+	public Transform BossMinionsSpawn;				//bats pivot fixed start angle
 	private int EnemyCounter;						//for teleport little pause
 	private int BulletCounter;						//change fly direction
 
@@ -61,7 +61,7 @@ public class BossController : MonoBehaviour {
 		OrbitY=UnityEngine.Random.Range(6f,7f);
 		// Starting angle is in degrees but is fed to Cos/Sin as radians; it only seeds a phase on
 		// the orbit.
-		StartAngel=Vector3.Angle(tr.up,GV.GM.TurretC.tr.position-new Vector3(OrbitX,OrbitY,0));
+		StartAngle=Vector3.Angle(tr.up,GV.GM.TurretC.tr.position-new Vector3(OrbitX,OrbitY,0));
 		// Range(0,2) gives 0 or 1; 0 is mapped to -1 so the direction is always ±1.
 		MoveDir=UnityEngine.Random.Range(0,2);
 		if(MoveDir==0) MoveDir=-1;
@@ -76,8 +76,8 @@ public class BossController : MonoBehaviour {
 			if(HPBar) HPBar.transform.localPosition=new Vector3(tr.position.x-0.7f, tr.position.y+1.5f, HPBar.transform.localPosition.z);
 			// A negative MoveDir runs time backwards, reversing travel along the ellipse.
 			StartTime+=Time.deltaTime*MoveDir;
-			float PivX=OrbitX*Mathf.Cos(StartTime*SpeedBoss + StartAngel);//BossMove left-right
-			float PivY=OrbitY*Mathf.Sin(StartTime*SpeedBoss + StartAngel);//BossMove up-down
+			float PivX=OrbitX*Mathf.Cos(StartTime*SpeedBoss + StartAngle);//BossMove left-right
+			float PivY=OrbitY*Mathf.Sin(StartTime*SpeedBoss + StartAngle);//BossMove up-down
 			tr.position= new Vector3(PivX+OffsetOrbitX, PivY+OffsetOrbitY, 0);
 			if(MinionSpawnReload>0) MinionSpawnReload-=Time.deltaTime;
 			DoMinionSpawn();
@@ -105,7 +105,7 @@ public class BossController : MonoBehaviour {
 		BossBody.gameObject.SetActive(false);
 
         // New phase makes the boss reappear at a random point on the same ellipse.
-        StartAngel = Random.Range(0, 360);
+        StartAngle = Random.Range(0, 360);
 		MoveDir=UnityEngine.Random.Range(0,2);
 		if(MoveDir==0) MoveDir=-1;
 		yield return new WaitForSeconds(0.5f);
@@ -125,7 +125,7 @@ public class BossController : MonoBehaviour {
 		if(MinionSpawnReload>0) return;				//you can't spawn minions so often
 		EnemyCounter++;								//bats enemy counter
 		BulletCounter++;
-		float angel=Vector3.Angle(BossMinionsSpawn.up,GV.GM.TurretC.tr.position-BossMinionsSpawn.position); //up vector (2d forward) and Enemy spawn angel position
+		float angle=Vector3.Angle(BossMinionsSpawn.up,GV.GM.TurretC.tr.position-BossMinionsSpawn.position); //up vector (2d forward) and Enemy spawn angle position
 		float dirRot=0;
 		if(BossMinionsSpawn.InverseTransformPoint(GV.GM.TurretC.tr.position).x>0.05f) dirRot=-1;			//1 retn left 2 retn right
 		else if(BossMinionsSpawn.InverseTransformPoint(GV.GM.TurretC.tr.position).x<-0.05f) dirRot=1;		//1 retn left 2 retn right
@@ -133,7 +133,7 @@ public class BossController : MonoBehaviour {
 		else dirRot=0;
 		// Turns the spawn pivot toward the turret; the ±0.05 local x band avoids jitter when
 		// nearly aligned.
-		if(angel>1) BossMinionsSpawn.RotateAround(BossMinionsSpawn.forward, angel*dirRot*Mathf.Deg2Rad);	//fixed bats spawn angel
+		if(angle>1) BossMinionsSpawn.RotateAround(BossMinionsSpawn.forward, angle*dirRot*Mathf.Deg2Rad);	//fixed bats spawn angle
 		GameObject SpawnMinion;
 		int MinKey=UnityEngine.Random.Range(0,BossMinions.Length);
 		if(MinKey<BossMinions.Length) {

@@ -32,7 +32,7 @@ public class EnemyController : MonoBehaviour
 	public Transform BodySprites;
 	public float maxHP = 100;
 	public GameObject PreEnemyBullet;
-	private float StartAngel;
+	private float StartAngle;
 	private float StartTime;
 	private float OrbitX;
 	private float OrbitY;
@@ -77,7 +77,7 @@ public class EnemyController : MonoBehaviour
 				OrbitX = 10;
 			}
 
-			StartAngel = Vector3.Angle(tr.up, GV.GM.TurretC.tr.position - new Vector3(OrbitX, OrbitY, 0));
+			StartAngle = Vector3.Angle(tr.up, GV.GM.TurretC.tr.position - new Vector3(OrbitX, OrbitY, 0));
 
 			MoveDir = Random.Range(0, 2);
 			if(MoveDir == 0)
@@ -88,30 +88,30 @@ public class EnemyController : MonoBehaviour
 
 		if(isBossMinion)
 		{
-			float Angel = Vector3.Angle(tr.up, GV.GM.TurretC.tr.position - tr.position);
-			float TestY = 0; 
+			float angle = Vector3.Angle(tr.up, GV.GM.TurretC.tr.position - tr.position);
+			float dirRot = 0; 
 			if(tr.InverseTransformPoint(GV.GM.TurretC.tr.position).x > 0.05f)
 			{
-				TestY = -1;
+				dirRot = -1;
 			}
 			else
 			if(tr.InverseTransformPoint(GV.GM.TurretC.tr.position).x < -0.05f)
 			{
-				TestY = 1;
+				dirRot = 1;
 			}
 			else
 			if(tr.InverseTransformPoint(GV.GM.TurretC.tr.position).y < 0)
 			{
-				TestY = 1;
+				dirRot = 1;
 			}
 			else
 			{
-				TestY = 0;
+				dirRot = 0;
 			}
 			
-			if(Angel > 1)
+			if(angle > 1)
 			{
-				tr.RotateAround(tr.forward, Angel * TestY * Mathf.Deg2Rad);
+				tr.RotateAround(tr.forward, angle * dirRot * Mathf.Deg2Rad);
 			}
 			
 			foreach(ParticleSystem curr in SmokePart)
@@ -151,15 +151,15 @@ public class EnemyController : MonoBehaviour
 				{
 					StartTime += Time.deltaTime;
 
-					float x = OrbitX * Mathf.Cos(StartTime * SpeedEnemy * MoveDir + StartAngel);
-					float y = OrbitY * Mathf.Sin(StartTime * SpeedEnemy * MoveDir + StartAngel);
+					float x = OrbitX * Mathf.Cos(StartTime * SpeedEnemy * MoveDir + StartAngle);
+					float y = OrbitY * Mathf.Sin(StartTime * SpeedEnemy * MoveDir + StartAngle);
 					tr.position = new Vector3 (x + OffsetOrbitX, y + OffsetOrbitY, 0);
 
-					float Angel = Vector3.Angle(tr.up, GV.GM.TurretC.tr.position - tr.position);
+					float angle = Vector3.Angle(tr.up, GV.GM.TurretC.tr.position - tr.position);
 
-					if(Angel > 1)
+					if(angle > 1)
 					{
-						tr.RotateAround(tr.forward, Angel * MoveDir * Mathf.Deg2Rad);
+						tr.RotateAround(tr.forward, angle * MoveDir * Mathf.Deg2Rad);
 
 						foreach(ParticleSystem curr in SmokePart)
 						{
@@ -216,7 +216,7 @@ public class EnemyController : MonoBehaviour
 		EnemyBody.gameObject.SetActive(false);
 
 
-		StartAngel = Random.Range(0, 360);
+		StartAngle = Random.Range(0, 360);
 				
 		if(BodySprites)
 		{

@@ -31,7 +31,7 @@ public class Save_Weapon_c
 /// </summary>  
 public static class GV
 {
-	private static int BuildVertion = 22;
+	private static int BuildVersion = 22;
 	
 	public static Save_c vSave = new Save_c();	
     public static Save_Weapon_c vWeapon = new Save_Weapon_c();
@@ -64,7 +64,7 @@ public static class GV
 		BinaryFormatter bFormatter = new BinaryFormatter();
 		System.IO.MemoryStream mStream = new System.IO.MemoryStream();
 
-		string tmpKeyName = "D360_" + BuildVertion.ToString() + "_U" + UserName +
+		string tmpKeyName = "D360_" + BuildVersion.ToString() + "_U" + UserName +
 							"_G" + GameType.ToString();
 		bFormatter.Serialize(mStream, vSave);
 		PlayerPrefs.SetString(tmpKeyName, System.Convert.ToBase64String(mStream.GetBuffer()));
@@ -72,7 +72,7 @@ public static class GV
 
 		System.IO.MemoryStream mStreamW = new System.IO.MemoryStream();
 		
-		tmpKeyName = "D360_" + BuildVertion.ToString() + "_U" + UserName +
+		tmpKeyName = "D360_" + BuildVersion.ToString() + "_U" + UserName +
 			"_G" + "Easy" + "_V11";
 		bFormatter.Serialize(mStreamW, vWeapon);
 		PlayerPrefs.SetString(tmpKeyName, System.Convert.ToBase64String(mStreamW.GetBuffer()));
@@ -86,12 +86,12 @@ public static class GV
 		vSave = new Save_c();
 		vWeapon = new Save_Weapon_c();
 
-		string tmpKeyName = "D360_" + BuildVertion.ToString() + "_U" + UserName +
+		string tmpKeyName = "D360_" + BuildVersion.ToString() + "_U" + UserName +
 			"_G" + GameType.ToString();
 		PlayerPrefs.SetString(tmpKeyName, null);
 		PlayerPrefs.Save();
 		
-		tmpKeyName = "D360_" + BuildVertion.ToString() + "_U" + UserName +
+		tmpKeyName = "D360_" + BuildVersion.ToString() + "_U" + UserName +
 			"_G" + "Easy" + "_V11";
 		
 		PlayerPrefs.SetString(tmpKeyName, null);
@@ -103,7 +103,7 @@ public static class GV
 	public static void Load()
 	{
 
-		string tmpKeyName = "D360_" + BuildVertion.ToString() + "_U" + UserName +
+		string tmpKeyName = "D360_" + BuildVersion.ToString() + "_U" + UserName +
 							"_G" + GameType.ToString();
 		string tmpStr = PlayerPrefs.GetString(tmpKeyName);
 		if(!string.IsNullOrEmpty(tmpStr))
@@ -113,7 +113,7 @@ public static class GV
 			vSave = (Save_c)bFormatter.Deserialize(mStream);
 		}
         
-		tmpKeyName = "D360_" + BuildVertion.ToString() + "_U" + UserName +
+		tmpKeyName = "D360_" + BuildVersion.ToString() + "_U" + UserName +
 			"_G" + "Easy" + "_V11";
 		tmpStr = PlayerPrefs.GetString(tmpKeyName);
 		if(!string.IsNullOrEmpty(tmpStr))
@@ -222,7 +222,7 @@ public class GameManager : MonoBehaviour
 			GV.GameStatus = tStatus.run;
 		}
 
-		CheckInput1();
+		CheckInput();
 
 		CheckProgress();
 	}
@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
 
 	}
 	
-	private void CheckInput1()
+	private void CheckInput()
 	{
 		if(GV.GameStatus != tStatus.run && 
 		   GV.GameStatus != tStatus.boss &&

@@ -145,9 +145,9 @@ public class LevelController : MonoBehaviour
         // active state from the template.
         PreLvlBtn.SetActive(false);
 
-        InitAOE();
+        InitWeapons();
 
-        // Saves after InitAOE so a freshly seeded weapon table is written out.
+        // Saves after InitWeapons so a freshly seeded weapon table is written out.
         GV.Save();
 
     }
@@ -156,7 +156,7 @@ public class LevelController : MonoBehaviour
     /// table was never built. The first index is the weapon type, and the second is the position in
     /// that type's upgrade tree.
     /// </summary>
-    void InitAOE()
+    void InitWeapons()
     {
         if (GV.vWeapon.Weapons[0, 0] == null)
         {

@@ -100,16 +100,16 @@ public class SpawnController : MonoBehaviour {
 
 		// Picks from a window of up to three prototypes ending at CurrLevel, exclusive, e.g. level
 		// 5 gives indices 2 to 4.
-		int PrototipEnemy = Random.Range(Mathf.Min(PreEnemys.Length, Mathf.Max(GV.vSave.CurrLevel-3, 0)), Mathf.Min(GV.vSave.CurrLevel, PreEnemys.Length));
-		GameObject PrototipBody = PreEnemys[PrototipEnemy];
+		int EnemyIndex = Random.Range(Mathf.Min(PreEnemys.Length, Mathf.Max(GV.vSave.CurrLevel-3, 0)), Mathf.Min(GV.vSave.CurrLevel, PreEnemys.Length));
+		GameObject EnemyProto = PreEnemys[EnemyIndex];
 		
-		GameObject go = SpawnEnemy(CurrPos, Quaternion.identity, PrototipBody, false, false);
+		GameObject go = SpawnEnemy(CurrPos, Quaternion.identity, EnemyProto, false, false);
 
 		if(GiftSpawnReload <= 0)
 		{
 			// Upper bound is exclusive, so Count lets any entry of the level's pool be chosen.
-			int PrototipGift = Random.Range(0, ListGifts[GV.vSave.CurrLevel-1].Count);
-			go.GetComponent<EnemyController>().TypeGift = ListGifts[GV.vSave.CurrLevel-1][PrototipGift];
+			int GiftIndex = Random.Range(0, ListGifts[GV.vSave.CurrLevel-1].Count);
+			go.GetComponent<EnemyController>().TypeGift = ListGifts[GV.vSave.CurrLevel-1][GiftIndex];
 			// The gift delay grows with the difficulty value, e.g. 5 to 10 seconds times 6 on hard
 			// gives 30 to 60.
 			GiftSpawnReload = Random.Range(GiftSpawnCDFrom, GiftSpawnCDTo) * (int)GV.GameType;
@@ -130,18 +130,18 @@ public class SpawnController : MonoBehaviour {
 		if(!go.activeSelf)
 			go.SetActive(true);
 
-		EnemyController SpawnedEnemyTMP = go.GetComponent<EnemyController>();
+		EnemyController SpawnedEnemy = go.GetComponent<EnemyController>();
         // Fills HP to maxHP before the shield and Init steps run.
-        SpawnedEnemyTMP.ChangeHP(SpawnedEnemyTMP.maxHP);
+        SpawnedEnemy.ChangeHP(SpawnedEnemy.maxHP);
 		
-		if(SpawnedEnemyTMP.ShieldIndex!=-1)
+		if(SpawnedEnemy.ShieldIndex!=-1)
 		{
-			GameObject go2 = Instantiate(Shields[SpawnedEnemyTMP.ShieldIndex], SpawnedEnemyTMP.ShieldSP.position, Quaternion.identity);
-	        go2.transform.parent = SpawnedEnemyTMP.ShieldSP.parent;
-			go2.SetActive(true);
+			GameObject shield = Instantiate(Shields[SpawnedEnemy.ShieldIndex], SpawnedEnemy.ShieldSP.position, Quaternion.identity);
+	        shield.transform.parent = SpawnedEnemy.ShieldSP.parent;
+			shield.SetActive(true);
 		}
-		SpawnedEnemyTMP.isBossMinion = IsBossMin;
-		SpawnedEnemyTMP.Init(1.0f);
+		SpawnedEnemy.isBossMinion = IsBossMin;
+		SpawnedEnemy.Init(1.0f);
 		
 		
 		return go;
@@ -181,19 +181,19 @@ public class SpawnController : MonoBehaviour {
 			GV.MainCamera.gameObject.GetComponent<AudioSource>().Play();
 		}
         // spawn boss
-		Vector3 SPV3 = GV.GM.UI1.uiCamera.WorldToScreenPoint(SpBoss.position);
-		SPV3 = GV.GM.StartCam.ScreenToWorldPoint(SPV3);
-		SPV3.z = GV.GM.TurretC.transform.position.z;
+		Vector3 BossPos = GV.GM.UI1.uiCamera.WorldToScreenPoint(SpBoss.position);
+		BossPos = GV.GM.StartCam.ScreenToWorldPoint(BossPos);
+		BossPos.z = GV.GM.TurretC.transform.position.z;
 		
-		int CurBossInt = Mathf.Min(GV.vSave.CurrLevel-1, PreBosses.Length-1);
+		int CurBossIndex = Mathf.Min(GV.vSave.CurrLevel-1, PreBosses.Length-1);
 		if(bMidBoss)
 		{
 			// Midbosses use the prototype two places before the level's main boss, e.g. level 5
 			// gives index 2.
-			CurBossInt = Mathf.Min(GV.vSave.CurrLevel-1 - 2, PreBosses.Length-1 - 2);
+			CurBossIndex = Mathf.Min(GV.vSave.CurrLevel-1 - 2, PreBosses.Length-1 - 2);
 		}
 		
-		GameObject CurrBoss = Instantiate(PreBosses[CurBossInt], SPV3, PreBosses[CurBossInt].transform.rotation);
+		GameObject CurrBoss = Instantiate(PreBosses[CurBossIndex], BossPos, PreBosses[CurBossIndex].transform.rotation);
 		if(!CurrBoss.activeSelf)
 			CurrBoss.SetActive(true);
 		
@@ -215,7 +215,7 @@ public class SpawnController : MonoBehaviour {
 		
 		// The face sprite name uses a two-digit, one-based boss number, e.g. index 0 gives
 		// Boss_face_01.
-		GV.GM.UI1.uiBossFace.spriteName = "Boss_face_" + (CurBossInt + 1).ToString("D2");
+		GV.GM.UI1.uiBossFace.spriteName = "Boss_face_" + (CurBossIndex + 1).ToString("D2");
 		BossBody.Init();
 	}
 	

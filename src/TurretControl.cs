@@ -64,7 +64,7 @@ public class TurretControl : MonoBehaviour {
         Vector3 vectorToTarget = tr.position;
         vectorToTarget.y = 0.0f;
 
-        float temp = Vector3.Angle(this.tr.up, GV.TerrClick - tr.position);
+        float angle = Vector3.Angle(this.tr.up, GV.TerrClick - tr.position);
         anim[0].SetBool("TurnLeft", false);
         anim[1].SetBool("TurnLeft", false);
         anim[2].SetBool("TurnLeft", false);
@@ -75,11 +75,11 @@ public class TurretControl : MonoBehaviour {
         anim[2].SetBool("TurnRight", false);
         anim[3].SetBool("TurnRight", false);
         // if amount of degrees is more than 1, then it starts rotating due to game dynamic
-        if ( temp > 1)
+        if ( angle > 1)
         {
            // Each frame turns by 10% of the remaining angle, e.g. 40 degrees left gives 4 degrees
            // this frame.
-           tr.RotateAround(new Vector3(0, 0, 1), Mathf.LerpAngle(0, temp * rotateDirection, rotationSpeed) * Mathf.Deg2Rad);
+           tr.RotateAround(new Vector3(0, 0, 1), Mathf.LerpAngle(0, angle * rotateDirection, rotationSpeed) * Mathf.Deg2Rad);
 
             if (rotateDirection == -1)
             {
@@ -206,28 +206,28 @@ public class TurretControl : MonoBehaviour {
 		if(TargetCol.gameObject.layer == LayerMask.NameToLayer("Enemy"))
 		{
 			// Touching an enemy deals the enemy's remaining HP to both sides.
-			float dmg1tmp = TargetCol.transform.parent.GetComponent<EnemyController>().currHP;
+			float damage = TargetCol.transform.parent.GetComponent<EnemyController>().currHP;
 
-            TargetCol.transform.parent.GetComponent<EnemyController>().ChangeHP(-dmg1tmp);
-			ChangeHP(-dmg1tmp);
+            TargetCol.transform.parent.GetComponent<EnemyController>().ChangeHP(-damage);
+			ChangeHP(-damage);
 		}
 		
 		if(TargetCol.gameObject.layer == LayerMask.NameToLayer("Boss"))
 		{
-			float dmg1tmp = TargetCol.GetComponent<BossController>().currHP;
-			TargetCol.GetComponent<BossController>().ChangeHP(-dmg1tmp);
-			ChangeHP(-dmg1tmp);
+			float damage = TargetCol.GetComponent<BossController>().currHP;
+			TargetCol.GetComponent<BossController>().ChangeHP(-damage);
+			ChangeHP(-damage);
 		}
 		
 		if(TargetCol.gameObject.layer == LayerMask.NameToLayer("Bullet"))
 		{
-			BulletController bulletCongroller = TargetCol.gameObject.GetComponent<BulletController>();
-			if(bulletCongroller.EnemyBounce)
+			BulletController bulletController = TargetCol.gameObject.GetComponent<BulletController>();
+			if(bulletController.EnemyBounce)
 			{
 				// Reflected bullet damage scales with the bullet type value, e.g. splash doubles
 				// it.
-				float dmg1tmp = CurrBurrel.BulletDamage*(int)(bulletCongroller.TypeBullet);
-				ChangeHP(-dmg1tmp);
+				float damage = CurrBurrel.BulletDamage*(int)(bulletController.TypeBullet);
+				ChangeHP(-damage);
 				Destroy(TargetCol.gameObject);
 			}
 		}
@@ -261,10 +261,10 @@ public class TurretControl : MonoBehaviour {
 
 		Vector3 posAOE = new Vector3(tr.position.x, tr.position.y, tr.position.z + 0.5f);
 		
-		int prototip = 0;
+		int protoIndex = 0;
 		
 		if(TypeWeapon == tWeapons.freeze)
-			prototip = 1;
+			protoIndex = 1;
 		
 		if(TypeWeapon == tWeapons.ebabax)
 		{
@@ -272,7 +272,7 @@ public class TurretControl : MonoBehaviour {
 		}
 		else
 		{
-			GameObject AOE = Instantiate(PreAOEs[prototip], posAOE, tr.rotation);
+			GameObject AOE = Instantiate(PreAOEs[protoIndex], posAOE, tr.rotation);
 			AudioSource.PlayClipAtPoint(AOE.GetComponent<PartController>().aAOE, this.tr.position, GV.vSave.VolumeSound + 0.2f);
 			if(!AOE.activeSelf)
 				AOE.SetActive(true);

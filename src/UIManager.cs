@@ -56,7 +56,7 @@ public class UIManager : MonoBehaviour {
 	/// Status saved before a pause, restored on unpause, so opening two menus at once would
 	/// overwrite it.
 	/// </summary>
-	private tStatus tmpGameStatus;
+	private tStatus statusBeforePause;
 
     public void Init()
 	{
@@ -79,7 +79,7 @@ public class UIManager : MonoBehaviour {
 	public void onPause()
 	{
 		
-		tmpGameStatus = GV.GameStatus;
+		statusBeforePause = GV.GameStatus;
 		GV.GameStatus = tStatus.pause;
 		// Stopping timeScale also freezes WaitForSeconds coroutines until unpause.
 		Time.timeScale = 0;
@@ -91,7 +91,7 @@ public class UIManager : MonoBehaviour {
 	public void onUnPause()
 	{
 		uiPauseMenu.SetActive(false);
-		GV.GameStatus = tmpGameStatus;
+		GV.GameStatus = statusBeforePause;
 		GV.vSave.VolumeMusic = uiMusic.value;
         GV.vSave.VolumeSound = uiSound.value;
 		Time.timeScale = 1;
@@ -99,7 +99,7 @@ public class UIManager : MonoBehaviour {
 	
 	public void onDonateMenu()
 	{
-		tmpGameStatus = GV.GameStatus;
+		statusBeforePause = GV.GameStatus;
 		GV.GameStatus = tStatus.pause;
 		Time.timeScale = 0;
 		uiDonateMenu.SetActive(true);
@@ -108,7 +108,7 @@ public class UIManager : MonoBehaviour {
 	public void onUnDonateMenu()
 	{
 		uiDonateMenu.SetActive(false);
-		GV.GameStatus = tmpGameStatus;
+		GV.GameStatus = statusBeforePause;
 		Time.timeScale = 1;
 	}
 	
