@@ -134,11 +134,10 @@ public class BossController : MonoBehaviour {
 		// Turns the spawn pivot toward the turret; the ±0.05 local x band avoids jitter when
 		// nearly aligned.
 		if(angle>1) BossMinionsSpawn.RotateAround(BossMinionsSpawn.forward, angle*dirRot*Mathf.Deg2Rad);	//fixed bats spawn angle
-		GameObject SpawnMinion;
 		int MinKey=UnityEngine.Random.Range(0,BossMinions.Length);
 		if(MinKey<BossMinions.Length) {
 			anim.SetTrigger("BossFire");
-			SpawnMinion=GV.GM.Spawner.SpawnEnemy(MinionSpawn[0].position, BossMinions[MinKey].transform.rotation, BossMinions[MinKey], true, false);
+			GV.GM.Spawner.SpawnEnemy(MinionSpawn[0].position, BossMinions[MinKey].transform.rotation, BossMinions[MinKey], true, false);
 		}
 		MinionSpawnReload=MinionSpawnCoolDown;
 	}
@@ -154,13 +153,8 @@ public class BossController : MonoBehaviour {
 		else {
 			currHP+=adjust;
 		}
-		int DamageView=(int)Mathf.Abs(adjust);
 		if(currHP<0) {
-			DamageView=(int)Mathf.Abs(currHP);
 			currHP=0;
-		}
-		if(currHP==0) {
-			DamageView=(int)Mathf.Abs(adjust);
 		}
 		// Scales the bar's parent on x, e.g. 150/300 gives half width.
 		if(HPBarSprite&&HPBar) HPBarSprite.transform.parent.localScale=new Vector3(currHP/maxHP,1,1);

@@ -260,7 +260,7 @@ public class EnemyController : MonoBehaviour
 
 		BulletCounter += 1;
 		
-		GameObject go = GV.GM.Spawner.SpawnEnemy(tr.position, tr.rotation, PreEnemyBullet, true, true); 
+		GV.GM.Spawner.SpawnEnemy(tr.position, tr.rotation, PreEnemyBullet, true, true); 
 			
 
 		BulletSpawnReload = BulletSpawnCoolDown;
@@ -296,15 +296,9 @@ public class EnemyController : MonoBehaviour
 			currHP = currHP + adjust;
 		}
 		
-		int cnt = (int)Mathf.Abs(adjust);
 		if(currHP < 0)
 		{
-			cnt = (int)Mathf.Abs(currHP);
 			currHP = 0;
-		}
-		if(currHP == 0)
-		{
-			cnt = (int)Mathf.Abs(adjust);
 		}
 
 

@@ -61,8 +61,6 @@ public class TurretControl : MonoBehaviour {
         {
             rotateDirection = 0;
         }
-        Vector3 vectorToTarget = tr.position;
-        vectorToTarget.y = 0.0f;
 
         float angle = Vector3.Angle(this.tr.up, GV.TerrClick - tr.position);
         anim[0].SetBool("TurnLeft", false);
@@ -139,15 +137,9 @@ public class TurretControl : MonoBehaviour {
 		{
 			this.currHP = this.currHP + adjust;
 		}
-		int dmgCount = (int) Mathf.Abs(adjust);
 		if(this.currHP < 0)
 		{
-			dmgCount = (int) Mathf.Abs(this.currHP);
 			this.currHP = 0;
-		}
-		if(currHP == 0)
-		{
-			dmgCount = (int)Mathf.Abs(adjust);
 		}
 		
 	    GV.GM.UI1.uiHeroHP.value = currHP/maxHP;
@@ -308,15 +300,9 @@ public class TurretControl : MonoBehaviour {
 		{
 			this.currMP = this.currMP + adjust;
 		}
-		int dmgCount = (int)Mathf.Abs(adjust);
 		if(this.currMP < 0)
 		{
-			dmgCount = (int) Mathf.Abs(this.currMP);
 			this.currMP = 0;
-		}
-		if(currMP == 0)
-		{
-			dmgCount = (int)Mathf.Abs(adjust);
 		}
 		
 	    GV.GM.UI1.uiHeroMP.value = currMP/maxMP;
