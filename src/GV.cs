@@ -326,7 +326,7 @@ public class GameManager : MonoBehaviour
 		InitWeapons();
 		UI1.Init();
 	
-		StartCam.GetComponent<AudioSource>().volume = GV.vSave.VolumeMusic * 1f;
+		StartCam.GetComponent<AudioSource>().volume = GV.vSave.VolumeMusic;
 		StartCam.GetComponent<AudioSource>().clip = AudioLoops[0];
 		StartCam.GetComponent<AudioSource>().Play();
 

@@ -275,8 +275,8 @@ public class TurretControl : MonoBehaviour {
 	IEnumerator DoEbabax()
 	{
 		Vector3 posAOE = new Vector3(tr.position.x, tr.position.y, tr.position.z + 0.5f);
-		// Fires two waves plus one per NumInTree of weapon 4, 0.1 seconds apart.
-		for (int i = 0; i < (2 + GV.GetCurrWeapon(4).NumInTree); i++)
+		// Fires two waves plus one per NumInTree of the ebabax weapon, 0.1 seconds apart.
+		for (int i = 0; i < (2 + GV.GetCurrWeapon((int)tWeapons.ebabax).NumInTree); i++)
 		{
 			GameObject AOE = Instantiate(PreAOEs[2], posAOE, tr.rotation);
 			AudioSource.PlayClipAtPoint(AOE.GetComponent<PartController>().aAOE, this.tr.position, GV.vSave.VolumeSound + 0.2f);

@@ -261,7 +261,7 @@ public class UIManager : MonoBehaviour {
 		WeaponButton ConnectButton = butObj.transform.parent.GetComponent<WeaponButton>();
 		
 		// Если нажата кнопка автострельбы
-		if((int)ConnectButton.TypeWeapon == 0)
+		if(ConnectButton.TypeWeapon == tWeapons.shoot)
 		{
 			ConnectButton.cAuto.gameObject.SetActive(!ConnectButton.cAuto.gameObject.activeSelf);
 			GV.LevelWeapons[0].AutoUse = !GV.LevelWeapons[0].AutoUse;
