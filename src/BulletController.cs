@@ -71,9 +71,5 @@ public class BulletController : MonoBehaviour {
 			Destroy(TargetCol.gameObject);
 			Destroy(go);
 		}
-		if(TargetCol.gameObject.layer==LayerMask.NameToLayer("Bullet")&&EnemyBounce) {			//enemy bullet collide us bullet
-			Destroy(TargetCol.gameObject);
-			Destroy(go);
-		}
 	}
 }

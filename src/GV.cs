@@ -346,7 +346,6 @@ public class GameManager : MonoBehaviour
 
 			if(GV.vWeapon.Weapons[i, 0] != null)
 			{
-				GV.LevelWeapons[i] = new WeaponSerializer();
 				GV.LevelWeapons[i].AutoUse = GV.vWeapon.Weapons[i, 0].AutoUse;
 				GV.LevelWeapons[i].BaseCostMP = 
 					GV.vWeapon.Weapons[i, 0].BaseCostMP + GV.vWeapon.Weapons[i, 0].LvlCostMP * GV.vWeapon.Weapons[i, 0].CurLvl;
