@@ -202,9 +202,9 @@ public class GameManager : MonoBehaviour
     void ResizeGUI()
     {
         UI1.gameObject.GetComponent<UIRoot>().manualHeight = Screen.height;
-        float scale1 = Screen.height / (320f + 120f);
-        ResizeGui.localScale = new Vector3(ResizeGui.localScale.x * scale1, 
-                                           ResizeGui.localScale.y * scale1, 
+        float scale = Screen.height / (320f + 120f);
+        ResizeGui.localScale = new Vector3(ResizeGui.localScale.x * scale, 
+                                           ResizeGui.localScale.y * scale, 
                                            1);
 
         GV.ScreenHeight = Screen.height;
